@@ -109,7 +109,10 @@ namespace jabber.connection
         {
             ISynchronizeInvoke ic = InvokeControl;
             if (ic != null && ic.InvokeRequired)
-                ic.Invoke(action, null);
+            {
+                try { ic.Invoke(action, null); }
+                catch (Exception) when (ic is System.Windows.Forms.Control && !((System.Windows.Forms.Control)ic).IsHandleCreated) { }   // its window is gone: the program is closing
+            }
             else
                 action();
         }
