@@ -9,7 +9,6 @@ using System.Xml;
 
 using Microsoft.Win32;
 
-using bedrock.util;
 using jabber;
 using jabber.connection;
 using jabber.protocol;

@@ -144,6 +144,12 @@ namespace jabber.connection
             t.Close();
         }
 
+        protected override void Dispose(bool disposing)
+        {
+            Close(false);
+            base.Dispose(disposing);
+        }
+
         public void Write(XmlElement elem)
         {
             Write(elem.OuterXml);

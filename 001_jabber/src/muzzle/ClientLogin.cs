@@ -27,7 +27,7 @@ namespace muzzle
                 TextBox[] boxes = { f.tbUser, f.tbServer, f.tbPassword, f.tbNetworkHost };
                 XmlDocument doc = new XmlDocument();
                 if (File.Exists(file))
-                    doc.Load(file);
+                    using (Stream s = File.OpenRead(file)) doc.Load(s);
                 else
                     doc.LoadXml("<login/>");
                 for (int i = 0; i < names.Length; i++)

@@ -109,6 +109,7 @@ namespace muzzle
             // 
             this.rtbDebug.Dock = System.Windows.Forms.DockStyle.Fill;
             this.rtbDebug.ReadOnly = true;
+            this.rtbDebug.DetectUrls = false;
             // 
             // XmppDebugger
             // 
