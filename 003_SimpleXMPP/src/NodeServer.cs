@@ -252,6 +252,7 @@ namespace SimpleXMPP
             muc.OnLeave += new jabber.connection.RoomPresenceHandler(this.muc_OnLeave);
             muc.OnParticipantJoin += new jabber.connection.RoomParticipantEvent(this.muc_OnParticipantJoin);
             muc.OnParticipantLeave += new jabber.connection.RoomParticipantEvent(this.muc_OnParticipantLeave);
+            muc.OnParticipantPresenceChange += new jabber.connection.RoomParticipantEvent(this.muc_OnParticipantPresenceChange);
 
             //
             // rosterManager1
@@ -304,6 +305,9 @@ namespace SimpleXMPP
 
         void muc_OnJoin(jabber.connection.Room room)
         {
+            TreeNode node = FindRoom(room.JID, ClientNodes);
+            if (node != null)
+                ((NodeRoom)node).Connected = true;
         }
 
         /// <summary>
@@ -329,6 +333,7 @@ namespace SimpleXMPP
             if (nodeParent != null)
             {
                 var node = ((NodeRoom)nodeParent);
+                node.Connected = false;
                 bool remove;
                 if (!FrmPogaduszki._roomsForCloseWithOrWithoutRemoving.TryGetValue(node, out remove)) remove = false;
                 FrmPogaduszki._roomsForCloseWithOrWithoutRemoving.Remove(node);
@@ -339,6 +344,19 @@ namespace SimpleXMPP
         void muc_OnParticipantJoin(jabber.connection.Room room,
             jabber.connection.RoomParticipant participant)
         {
+            TreeNode nodeParent = FindRoom(room.JID, ClientNodes);
+            if (nodeParent != null)
+                nodeParent.Nodes.Add(new NodeParticipant(participant));
+        }
+
+        void muc_OnParticipantPresenceChange(jabber.connection.Room room,
+            jabber.connection.RoomParticipant participant)
+        {
+            TreeNode nodeParent = FindRoom(room.JID, ClientNodes);
+            if (nodeParent != null)
+                foreach (TreeNode node in nodeParent.Nodes)
+                    if (node is NodeParticipant && ((NodeParticipant)node).Participant.Nick == participant.Nick)
+                        ((NodeParticipant)node).UpdateNoteText();
         }
 
         void muc_OnParticipantLeave(jabber.connection.Room room,
@@ -354,7 +372,7 @@ namespace SimpleXMPP
                     if (node is NodeParticipant)
                         if (((NodeParticipant)node).Participant.Nick == participant.Nick)
                         {
-                            ClientNodes.Remove(node);
+                            node.Remove();
                             break;
                         }
                 }
@@ -596,7 +614,7 @@ namespace SimpleXMPP
             // only when flagged true.
             if (!FrmPogaduszki._serversForCloseWithOrWithoutRemoving.TryGetValue(this, out remove)) remove = false;
             FrmPogaduszki._serversForCloseWithOrWithoutRemoving.Remove(this);
-            if (remove) _MessagesTV.Remove(this);
+            if (remove) this.Remove();
         }
 
         private void jc_OnConnect(object sender, jabber.connection.StanzaStream stream)

@@ -92,6 +92,8 @@ namespace jabber.connection
             if (pres.Type == PresenceType.unavailable)
             {
                 room.Participants.Remove(nick);
+                if (known)
+                    rp.Presence = pres;
                 if (known && OnParticipantLeave != null)
                     OnParticipantLeave(room, rp);
                 return;
