@@ -68,6 +68,7 @@ public class RelacjeTests : IDisposable
         frm = new MainFrm();
         Jc.OnConnect += (s, st) => up++;
         Jc.OnDisconnect += s => up--;
+        Jc.OnError += (s, ex) => up--;
         frm.Show();
     }
 

@@ -84,7 +84,7 @@ namespace jabber.connection
         public float AutoReconnect { get; set; }
         public JID JID { get; protected set; }
         public bool IsAuthenticated { get; protected set; }
-        public bool Connected { get { return tcp != null; } }
+        protected bool Connected { get { return tcp != null; } }
 
         public event ProtocolHandler2 OnProtocol;
         public event TextHandler OnReadText;
@@ -179,6 +179,7 @@ namespace jabber.connection
 
         void Run()
         {
+            Exception error = null;
             try
             {
                 tcp = new TcpClient(Host, 5222);
@@ -202,7 +203,7 @@ namespace jabber.connection
             catch (Exception ex)
             {
                 if (!closing)
-                    Raise(() => { if (OnError != null) OnError(this, ex); });
+                    error = ex;
             }
             if (keepAliveTimer != null)
                 keepAliveTimer.Dispose();
@@ -211,7 +212,10 @@ namespace jabber.connection
             tcp = null;
             IsAuthenticated = false;
             OnDisconnected();
-            Raise(() => { if (OnDisconnect != null) OnDisconnect(this); });
+            if (error != null)
+                Raise(() => { if (OnError != null) OnError(this, error); });
+            else
+                Raise(() => { if (OnDisconnect != null) OnDisconnect(this); });
             if (!closing && AutoReconnect > 0)
                 reconnectTimer = new Timer(o => { if (!closing && tcp == null) Connect(); }, null, (int)(AutoReconnect * 1000), Timeout.Infinite);
         }
