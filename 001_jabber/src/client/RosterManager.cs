@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Xml;
@@ -19,7 +20,7 @@ namespace jabber.client
     /// </summary>
     public class RosterManager : StreamComponent
     {
-        readonly Dictionary<string, Item> items = new Dictionary<string, Item>();
+        readonly Dictionary<string, Item> items = new Dictionary<string, Item>(StringComparer.OrdinalIgnoreCase);
 
         public RosterManager(IContainer container) : base(container) { }
 
@@ -53,7 +54,7 @@ namespace jabber.client
                     Item item = n as Item;
                     if (item == null)
                         continue;
-                    items[item.JID.Bare.ToLowerInvariant()] = item;
+                    items[item.JID.Bare] = item;
                     if (OnRosterItem != null)
                         OnRosterItem(this, item);
                 }
@@ -81,7 +82,7 @@ namespace jabber.client
             if (pres.Type != PresenceType.subscribe)
                 return;
             Item ri;
-            items.TryGetValue(pres.From.Bare.ToLowerInvariant(), out ri);
+            items.TryGetValue(pres.From.Bare, out ri);
             bool allow = ri != null && (AutoAllow == AutoSubscriptionHanding.AllowIfAsked
                 ? ri.Ask == "subscribe"
                 : ri.Subscription == "to" || ri.Subscription == "both");
@@ -104,7 +105,7 @@ namespace jabber.client
     /// </summary>
     public class PresenceManager : StreamComponent
     {
-        readonly Dictionary<string, Dictionary<string, Presence>> sessions = new Dictionary<string, Dictionary<string, Presence>>();
+        readonly Dictionary<string, Dictionary<string, Presence>> sessions = new Dictionary<string, Dictionary<string, Presence>>(StringComparer.OrdinalIgnoreCase);
 
         public PresenceManager(IContainer container) : base(container) { }
 
@@ -142,7 +143,7 @@ namespace jabber.client
             Presence pres = rp as Presence;
             if (pres == null || (object)pres.From == null || (pres.Type != PresenceType.available && pres.Type != PresenceType.unavailable))
                 return;
-            string bare = pres.From.Bare.ToLowerInvariant();
+            string bare = pres.From.Bare;
             Dictionary<string, Presence> all;
             if (!sessions.TryGetValue(bare, out all))
                 sessions[bare] = all = new Dictionary<string, Presence>();

@@ -19,7 +19,7 @@ namespace jabber.connection
     /// </summary>
     public class ConferenceManager : StreamComponent
     {
-        readonly Dictionary<string, Room> rooms = new Dictionary<string, Room>();
+        readonly Dictionary<string, Room> rooms = new Dictionary<string, Room>(StringComparer.OrdinalIgnoreCase);
 
         public ConferenceManager(IContainer container) : base(container) { }
 
@@ -39,7 +39,7 @@ namespace jabber.connection
         /// </summary>
         public Room GetRoom(JID roomAndNick)
         {
-            string key = roomAndNick.Bare.ToLowerInvariant();
+            string key = roomAndNick.Bare;
             Room room;
             if (!rooms.TryGetValue(key, out room))
                 rooms[key] = room = new Room(this, new JID(roomAndNick.Bare));
@@ -52,7 +52,7 @@ namespace jabber.connection
         {
             Packet p = rp as Packet;
             Room room;
-            if (p == null || (object)p.From == null || !rooms.TryGetValue(p.From.Bare.ToLowerInvariant(), out room))
+            if (p == null || (object)p.From == null || !rooms.TryGetValue(p.From.Bare, out room))
                 return;
             if (p is Presence)
                 RoomPresence(room, (Presence)p);
