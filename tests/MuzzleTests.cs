@@ -55,12 +55,19 @@ public class MuzzleTests
     {
         Message msg = Parse<Message>("<message xmlns='jabber:client' from='bot@localhost/r' to='alice@localhost/test' type='chat'>" +
             "<thread>t1</thread>" + RegForm + "</message>");
-        Message resp;
+        Message resp, cancel;
         using (XDataForm f = new XDataForm(msg))
         {
             Type(f, "dave", "pw2");
+            f.DialogResult = DialogResult.Cancel;
+            cancel = f.GetResponse();
+            f.DialogResult = DialogResult.OK;
             resp = f.GetResponse();
         }
+        // Cancel answers the sender, same type and thread, with an empty cancel form.
+        Data c = (Data)cancel["x", URI.XDATA];
+        Assert.Equal("bot@localhost/r t1 chat cancel", (string)cancel.To + " " + cancel.Thread + " " + cancel.Type + " " + c.Type);
+        Assert.False(c.HasChildNodes);
         Assert.Equal("bot@localhost/r", (string)resp.To);
         Assert.Equal("t1", resp.Thread);
         Assert.Equal(MessageType.chat, resp.Type);

@@ -128,7 +128,7 @@ namespace muzzle
 
         /// <summary>
         /// The message answering the form message: to its sender, same thread and type,
-        /// holding a submit form.
+        /// holding a submit form, or an empty cancel form when the dialog was not closed with OK.
         /// </summary>
         public Message GetResponse()
         {
@@ -136,8 +136,11 @@ namespace muzzle
             m.To = m_msg.From;
             m.Type = m_msg.Type;
             m.Thread = m_msg.Thread;
-            Data x = (Data)m_data.CloneNode(true);
-            FillInResponse(x);
+            Data x = (Data)m_data.CloneNode(DialogResult == DialogResult.OK);
+            if (DialogResult == DialogResult.OK)
+                FillInResponse(x);
+            else
+                x.Type = "cancel";
             m.AppendChild(x);
             return m;
         }
