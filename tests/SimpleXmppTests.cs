@@ -136,6 +136,19 @@ public class SimpleXmppTests : IDisposable
     }
 
     [Fact]
+    public void F2EditsTheSelectedAccount()
+    {
+        var aliceAccount = Account("alice");
+        var bobAccount = Account("bob");
+        string user = null;
+        typeof(FrmPogaduszki).GetField("RightMouseClickedNode", BF).SetValue(f, aliceAccount);
+        Select(bobAccount);
+        Answer<FrmServerSelect>(d => user = d.User, DialogResult.Cancel);
+        C("treeView1_KeyUp", null, new KeyEventArgs(Keys.F2));
+        Assert.Equal("bob", user);
+    }
+
+    [Fact]
     public void RoomParticipantsLeaveJoinRemove()
     {
         var r = OpenRoom();

@@ -317,11 +317,10 @@ namespace SimpleXMPP
         }
 
         private void contextMenuStrip1_ServerEdit(object sender, EventArgs e) {
-            ServerEdit();
+            ServerEdit((NodeServer)RightMouseClickedNode);
         }
 
-        private void ServerEdit() {
-            NodeServer nodeServer = (NodeServer)RightMouseClickedNode;
+        private void ServerEdit(NodeServer nodeServer) {
             using (FrmServerSelect queryForm = new FrmServerSelect()) {
                 queryForm.Server = nodeServer.Server;
                 queryForm.User = nodeServer.User;
@@ -423,7 +422,7 @@ namespace SimpleXMPP
                         CloseServerWithOrWithoutRemoving(node, true);
                         break;
                     case Keys.F2:
-                        ServerEdit();
+                        ServerEdit(node);
                         break;
                 }
             }
