@@ -64,6 +64,7 @@ public class RelacjeTests : IDisposable
     void Start()
     {
         Stop();
+        up = 0;
         S.Reload();
         frm = new MainFrm();
         Jc.OnConnect += (s, st) => up++;

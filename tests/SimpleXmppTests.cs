@@ -136,6 +136,16 @@ public class SimpleXmppTests : IDisposable
     }
 
     [Fact]
+    public void RemoveDisconnectedAccount()
+    {
+        var n = Account("alice");
+        Menu("ServerDisconnect", n);
+        W(() => n.Text.EndsWith("(disconnected)"));
+        Menu("ServerRemove", n);
+        W(() => n.TreeView == null);
+    }
+
+    [Fact]
     public void F2EditsTheSelectedAccount()
     {
         var aliceAccount = Account("alice");

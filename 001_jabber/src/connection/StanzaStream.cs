@@ -131,14 +131,17 @@ namespace jabber.connection
         }
 
         /// <summary>
-        /// Ends the stream, with its closing tag when clean.
+        /// Ends the stream, with its closing tag when clean; with no connection, raises OnDisconnect.
         /// </summary>
         public void Close(bool clean)
         {
             closing = true;
             TcpClient t = tcp;
             if (t == null)
+            {
+                Raise(() => { if (OnDisconnect != null) OnDisconnect(this); });
                 return;
+            }
             if (clean)
                 try { Write("</stream:stream>"); } catch (IOException) { }
             t.Close();
@@ -146,7 +149,9 @@ namespace jabber.connection
 
         protected override void Dispose(bool disposing)
         {
-            Close(false);
+            closing = true;
+            if (tcp != null)
+                Close(false);
             base.Dispose(disposing);
         }
 
