@@ -244,10 +244,14 @@ public class SimpleXmppTests : IDisposable
     {
         var n = Account("alice");
         int start = n.Priority, dialog = 0;
+        string presence = null;
+        n.JabberClient.OnReadText += (s, t) => { if (t.StartsWith("<presence")) presence = t; };
         Select(n);
         foreach (var b in new[] { MouseButtons.Left, MouseButtons.Left, MouseButtons.Right })
             C("sb_PanelClick", null, new StatusBarPanelClickEventArgs(G<StatusBarPanel>("pnlPriority"), b, 1, 0, 0));
         Assert.Equal("Priority: " + (start + 1), Text("pnlPriority"));
+        // sent at once: the server sends the account's own presence back with the new priority
+        W(() => presence != null && presence.Contains("<priority>" + (start + 1) + "</priority>"));
         Answer<FrmServerSelect>(d => dialog = d.Priority, DialogResult.Cancel);
         C("OpenServerBtn_Click", null, EventArgs.Empty);
         Assert.Equal(start + 1, dialog);

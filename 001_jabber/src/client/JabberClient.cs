@@ -25,6 +25,7 @@ namespace jabber.client
     public class JabberClient : StanzaStream
     {
         readonly Dictionary<string, object> properties = new Dictionary<string, object>();
+        int priority;
 
         public JabberClient(IContainer container)
         {
@@ -35,7 +36,12 @@ namespace jabber.client
         public string Server { get; set; }
         public string Password { get; set; }
         public string Resource { get; set; }
-        public int Priority { get; set; }
+        /// <summary>Sent with the login's presence, and at once while authenticated.</summary>
+        public int Priority
+        {
+            get { return priority; }
+            set { priority = value; if (IsAuthenticated) Presence(PresenceType.available, null, null, value); }
+        }
         /// <summary>The host to connect to; empty means Server.</summary>
         public string NetworkHost { get; set; }
         public bool AutoStartTLS { get; set; }
