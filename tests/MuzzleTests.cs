@@ -65,9 +65,9 @@ public class MuzzleTests
             resp = f.GetResponse();
         }
         // Cancel answers the sender, same type and thread, with an empty cancel form.
-        Data c = (Data)cancel["x", URI.XDATA];
-        Assert.Equal("bot@localhost/r t1 chat cancel", (string)cancel.To + " " + cancel.Thread + " " + cancel.Type + " " + c.Type);
-        Assert.False(c.HasChildNodes);
+        Data cancelForm = (Data)cancel["x", URI.XDATA];
+        Assert.Equal("bot@localhost/r t1 chat cancel", (string)cancel.To + " " + cancel.Thread + " " + cancel.Type + " " + cancelForm.Type);
+        Assert.False(cancelForm.HasChildNodes);
         Assert.Equal("bot@localhost/r", (string)resp.To);
         Assert.Equal("t1", resp.Thread);
         Assert.Equal(MessageType.chat, resp.Type);

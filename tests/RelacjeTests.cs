@@ -18,8 +18,8 @@ using Xunit;
 /// </summary>
 public class RelacjeTests : IDisposable
 {
-    const BindingFlags BF = BindingFlags.NonPublic | BindingFlags.Instance;
-    static readonly ApplicationSettingsBase S = (ApplicationSettingsBase)typeof(MainFrm).Assembly
+    const BindingFlags NonPublicInstance = BindingFlags.NonPublic | BindingFlags.Instance;
+    static readonly ApplicationSettingsBase AppSettings = (ApplicationSettingsBase)typeof(MainFrm).Assembly
         .GetType("RelacjeSportoweOnetSpying.Properties.Settings").GetProperty("Default").GetValue(null);
     static readonly string LoginFile = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\Systemy\RelacjeSportoweOnetSpying\login.xml";
     MainFrm frm;
@@ -31,18 +31,18 @@ public class RelacjeTests : IDisposable
     {
         File.Delete(LoginFile);
         Fresh();
-        S["JabberResource"] = TestUtil.Unique("r");
-        S["AcceptInvalidServerCertificate"] = true;
-        S.Save();
+        AppSettings["JabberResource"] = TestUtil.Unique("r");
+        AppSettings["AcceptInvalidServerCertificate"] = true;
+        AppSettings.Save();
     }
 
     /// <summary>A first start: no settings kept yet.</summary>
     static void Fresh()
     {
-        foreach (string f in Directory.GetFiles(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "user.config", SearchOption.AllDirectories))
-            if (f.Contains("/Tests_"))
-                File.Delete(f);
-        S.Reload();
+        foreach (string file in Directory.GetFiles(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "user.config", SearchOption.AllDirectories))
+            if (file.Contains("/Tests_"))
+                File.Delete(file);
+        AppSettings.Reload();
     }
 
     public void Dispose()
@@ -50,26 +50,26 @@ public class RelacjeTests : IDisposable
         if (bob != null)
             bob.Close();
         Stop();
-        timers.ForEach(t => t.Dispose());
+        timers.ForEach(timer => timer.Dispose());
     }
 
-    static object F(object o, string n) { return o.GetType().GetField(n, BF).GetValue(o); }
-    static void Click(object o, string n) { o.GetType().GetMethod(n, BF).Invoke(o, new object[] { null, EventArgs.Empty }); }
-    JabberClient Jc { get { return (JabberClient)F(frm, "jabberClient1"); } }
-    string Panel(string n) { return ((StatusBarPanel)F(frm, n)).Text; }
-    TabControl ChatTC { get { return (TabControl)F(frm, "ChatTC"); } }
-    Room Room(string jid) { return ((ConferenceManager)F(frm, "muc")).GetRoom(jid); }
+    static object Field(object owner, string name) { return owner.GetType().GetField(name, NonPublicInstance).GetValue(owner); }
+    static void Click(object owner, string handler) { owner.GetType().GetMethod(handler, NonPublicInstance).Invoke(owner, new object[] { null, EventArgs.Empty }); }
+    JabberClient Jc { get { return (JabberClient)Field(frm, "jabberClient1"); } }
+    string Panel(string name) { return ((StatusBarPanel)Field(frm, name)).Text; }
+    TabControl ChatTC { get { return (TabControl)Field(frm, "ChatTC"); } }
+    Room Room(string jid) { return ((ConferenceManager)Field(frm, "muc")).GetRoom(jid); }
 
     /// <summary>A new start of the program: settings read again from disk.</summary>
     void Start()
     {
         Stop();
         up = 0;
-        S.Reload();
+        AppSettings.Reload();
         frm = new MainFrm();
-        Jc.OnConnect += (s, st) => up++;
-        Jc.OnDisconnect += s => up--;
-        Jc.OnError += (s, ex) => up--;
+        Jc.OnConnect += (sender, stream) => up++;
+        Jc.OnDisconnect += sender => up--;
+        Jc.OnError += (sender, ex) => up--;
         frm.Show();
     }
 
@@ -84,31 +84,31 @@ public class RelacjeTests : IDisposable
 
     static void Answer<T>(Action<T> act, string title = null) where T : Form
     {
-        Timer t = new Timer();
-        timers.Add(t);
-        t.Interval = 100;
-        t.Tick += delegate
+        Timer timer = new Timer();
+        timers.Add(timer);
+        timer.Interval = 100;
+        timer.Tick += delegate
         {
-            foreach (Form f in Application.OpenForms)
-                if (f is T && !(f is MainFrm) && f.Visible && (title == null || f.Text == title))
+            foreach (Form form in Application.OpenForms)
+                if (form is T && !(form is MainFrm) && form.Visible && (title == null || form.Text == title))
                 {
-                    t.Dispose();
-                    act((T)f);
-                    f.DialogResult = DialogResult.OK;
+                    timer.Dispose();
+                    act((T)form);
+                    form.DialogResult = DialogResult.OK;
                     return;
                 }
         };
-        t.Start();
+        timer.Start();
     }
 
     void Login(string user, string password = "secret")
     {
-        Answer<ClientLogin>(f =>
+        Answer<ClientLogin>(form =>
         {
-            string[] v = { user, "localhost", password, "127.0.0.1" };
-            int i = 0;
-            foreach (string n in new[] { "tbUser", "tbServer", "tbPassword", "tbNetworkHost" })
-                ((TextBox)F(f, n)).Text = v[i++];
+            string[] values = { user, "localhost", password, "127.0.0.1" };
+            int next = 0;
+            foreach (string box in new[] { "tbUser", "tbServer", "tbPassword", "tbNetworkHost" })
+                ((TextBox)Field(form, box)).Text = values[next++];
         });
         Click(frm, "ConnectBtn_Click");
     }
@@ -136,7 +136,7 @@ public class RelacjeTests : IDisposable
         Click(frm, "ConnectBtn_Click");
         Assert.True(TestUtil.WaitFor(() => Panel("pnlPresence") == "Offline" && Panel("pnlCon") == "Disconnected"));
         string kept = null;
-        Answer<ClientLogin>(f => kept = ((TextBox)F(f, "tbUser")).Text);
+        Answer<ClientLogin>(form => kept = ((TextBox)Field(form, "tbUser")).Text);
         Click(frm, "ConnectBtn_Click");
         Assert.Equal("alice", kept);
     }
@@ -145,9 +145,9 @@ public class RelacjeTests : IDisposable
     public void NameBoxSetsTheResourceAndIsKept()
     {
         Start();
-        ((TextBox)F(frm, "tbName")).Text = "relacje";
+        ((TextBox)Field(frm, "tbName")).Text = "relacje";
         Start();
-        Assert.Equal("relacje", ((TextBox)F(frm, "tbName")).Text);
+        Assert.Equal("relacje", ((TextBox)Field(frm, "tbName")).Text);
         Login("alice");
         Assert.True(TestUtil.WaitFor(() => Jc.IsAuthenticated));
         Assert.Equal("relacje", Jc.JID.Resource);
@@ -156,17 +156,17 @@ public class RelacjeTests : IDisposable
     [Fact]
     public void CertificateBoxIsKeptAndAcceptsTheSelfSignedCertificateAtTheNextStart()
     {
-        S["AcceptInvalidServerCertificate"] = false;
-        S.Save();
+        AppSettings["AcceptInvalidServerCertificate"] = false;
+        AppSettings.Save();
         Start();
         Exception err = null;
-        Jc.OnError += (s, ex) => err = ex;
+        Jc.OnError += (sender, ex) => err = ex;
         Login("alice");
         Assert.True(TestUtil.WaitFor(() => err != null));
         Assert.False(Jc.IsAuthenticated);
-        ((CheckBox)F(frm, "InvalidCertCB")).Checked = true;
+        ((CheckBox)Field(frm, "InvalidCertCB")).Checked = true;
         LoggedIn();
-        Assert.True(((CheckBox)F(frm, "InvalidCertCB")).Checked);
+        Assert.True(((CheckBox)Field(frm, "InvalidCertCB")).Checked);
     }
 
     [Fact]
@@ -174,22 +174,22 @@ public class RelacjeTests : IDisposable
     {
         Fresh();
         Start();
-        ((TextBox)F(frm, "tbName")).Text = "nick1";
-        ((CheckBox)F(frm, "InvalidCertCB")).Checked = true;
+        ((TextBox)Field(frm, "tbName")).Text = "nick1";
+        ((CheckBox)Field(frm, "InvalidCertCB")).Checked = true;
         string room1 = TestUtil.Unique("a") + "@conference.localhost", room2 = TestUtil.Unique("b") + "@conference.localhost", nick = null;
         foreach (string room in new[] { room1, room2 })
         {
-            Answer<ChatJoiningForm>(f => { nick = f.NickTB.Text; f.ChatTB.Text = room; });
+            Answer<ChatJoiningForm>(form => { nick = form.NickTB.Text; form.ChatTB.Text = room; });
             Click(frm, "ChatAddBtn_Click");
         }
         Assert.Equal("nick1", nick);
         LoggedIn();
         Assert.Equal(2, ChatTC.TabPages.Count);
         Assert.True(TestUtil.WaitFor(() => Room(room1).IsParticipating && Room(room2).IsParticipating));
-        ChatControl cc = (ChatControl)ChatTC.TabPages[1].Controls[0];
-        string room3 = cc.JID = room2.Replace("@", "x@");
-        Click(cc, "TB_Validated");
-        Click(cc, "ConnectBtn_Click");
+        ChatControl chat = (ChatControl)ChatTC.TabPages[1].Controls[0];
+        string room3 = chat.JID = room2.Replace("@", "x@");
+        Click(chat, "TB_Validated");
+        Click(chat, "ConnectBtn_Click");
         Assert.True(TestUtil.WaitFor(() => Room(room3).IsParticipating));
         ChatTC.SelectedIndex = 0;
         Click(frm, "ChatDelBtn_Click");
@@ -202,20 +202,20 @@ public class RelacjeTests : IDisposable
     public void InvitationThroughARoomShowsInThatRoomsTab()
     {
         string room = TestUtil.Unique("i") + "@conference.localhost";
-        ((StringCollection)S["ChatJIDs"]).Add(room + "\\alice");
-        S.Save();
+        ((StringCollection)AppSettings["ChatJIDs"]).Add(room + "\\alice");
+        AppSettings.Save();
         LoggedIn();
         Assert.True(TestUtil.WaitFor(() => Room(room).IsParticipating));
         Bob();
-        Presence p = new Presence(bob.Document);
-        p.To = room + "/bob";
-        bob.Write(p);
-        Message m = new Message(bob.Document);
-        m.To = room;
-        m.InnerXml = "<x xmlns='http://jabber.org/protocol/muc#user'><invite to='alice@localhost'/></x>";
-        bob.Write(m);
-        TextBox tb = ((ChatControl)ChatTC.TabPages[0].Controls[0]).textBox1;
-        Assert.True(TestUtil.WaitFor(() => tb.Text.Contains("FROM: " + room)));
+        Presence presence = new Presence(bob.Document);
+        presence.To = room + "/bob";
+        bob.Write(presence);
+        Message invite = new Message(bob.Document);
+        invite.To = room;
+        invite.InnerXml = "<x xmlns='http://jabber.org/protocol/muc#user'><invite to='alice@localhost'/></x>";
+        bob.Write(invite);
+        TextBox chatText = ((ChatControl)ChatTC.TabPages[0].Controls[0]).textBox1;
+        Assert.True(TestUtil.WaitFor(() => chatText.Text.Contains("FROM: " + room)));
     }
 
     [Fact]
@@ -223,7 +223,7 @@ public class RelacjeTests : IDisposable
     {
         Start();
         string user = TestUtil.Unique("u");
-        Answer<Form>(f => Answer<XDataForm>(x => { }), "Authentication error");
+        Answer<Form>(question => Answer<XDataForm>(form => { }), "Authentication error");
         Login(user, "pw");
         Assert.True(TestUtil.WaitFor(() => Jc.IsAuthenticated, 15000));
         Assert.Equal(user, Jc.JID.User);
@@ -235,12 +235,12 @@ public class RelacjeTests : IDisposable
         LoggedIn();
         Bob();
         jabber.protocol.x.Data answer = null;
-        bob.OnMessage += (s, msg, h) => answer = msg["x", "jabber:x:data"] as jabber.protocol.x.Data;
-        Message m = new Message(bob.Document);
-        m.To = Jc.JID;
-        m.InnerXml = "<x xmlns='jabber:x:data' type='form'><field var='c' type='text-single'/></x>";
-        Answer<XDataForm>(f => { foreach (Control c in f.Controls) foreach (Control t in c.Controls) if (t is TextBox) t.Text = "blue"; });
-        bob.Write(m);
+        bob.OnMessage += (sender, msg, handled) => answer = msg["x", "jabber:x:data"] as jabber.protocol.x.Data;
+        Message formMessage = new Message(bob.Document);
+        formMessage.To = Jc.JID;
+        formMessage.InnerXml = "<x xmlns='jabber:x:data' type='form'><field var='c' type='text-single'/></x>";
+        Answer<XDataForm>(form => { foreach (Control panel in form.Controls) foreach (Control input in panel.Controls) if (input is TextBox) input.Text = "blue"; });
+        bob.Write(formMessage);
         Assert.True(TestUtil.WaitFor(() => answer != null));
         Assert.Equal("submit", answer.Type);
         Assert.Equal("blue", answer.GetFields()[0].Val);
@@ -257,7 +257,7 @@ public class RelacjeTests : IDisposable
             IQ iq = new IQ(bob.Document);
             iq.To = Jc.JID;
             iq.InnerXml = "<query xmlns='" + ns + "'/>";
-            bob.Tracker.BeginIQ(iq, (s, r, o) => answered += r.Type == IQType.result && r.Query.NamespaceURI == ns ? 1 : 0, null);
+            bob.Tracker.BeginIQ(iq, (sender, result, state) => answered += result.Type == IQType.result && result.Query.NamespaceURI == ns ? 1 : 0, null);
         }
         Assert.True(TestUtil.WaitFor(() => answered == 3));
     }
@@ -266,7 +266,7 @@ public class RelacjeTests : IDisposable
     public void XmppLogTabShowsTheTraffic()
     {
         LoggedIn();
-        Control log = ((Control)F(frm, "xmppDebugger1")).Controls[0];
+        Control log = ((Control)Field(frm, "xmppDebugger1")).Controls[0];
         Assert.Contains("<bind", log.Text);
         Assert.Contains("alice@localhost", log.Text);
     }

@@ -20,13 +20,13 @@ using Message = jabber.protocol.client.Message;
 // FrmPogaduszki's jobs via its handlers against the local server; a timer answers dialogs.
 public class SimpleXmppTests : IDisposable
 {
-    const BindingFlags BF = BindingFlags.NonPublic | BindingFlags.Instance;
-    FrmPogaduszki f = new FrmPogaduszki();
+    const BindingFlags NonPublicInstance = BindingFlags.NonPublic | BindingFlags.Instance;
+    FrmPogaduszki frm = new FrmPogaduszki();
     Timer timer = new Timer();
     List<Func<Form, bool>> answers = new List<Func<Form, bool>>();
     List<JabberClient> outsiders = new List<JabberClient>();
     string trust;
-    Room bob;
+    Room bobRoom;
 
     public SimpleXmppTests()
     {
@@ -34,88 +34,88 @@ public class SimpleXmppTests : IDisposable
         // subject hash (CN=localhost: ce275665).
         string dir = Environment.GetEnvironmentVariable("HOME") + "/.config/.mono/new-certs/Trust/";
         if (!File.Exists(dir + "ce275665.0")) { Directory.CreateDirectory(dir); File.Copy(AppDomain.CurrentDomain.BaseDirectory + "/../../../../server/data/localhost.crt", trust = dir + "ce275665.0"); }
-        timer.Tick += (s, e) =>
+        timer.Tick += (sender, e) =>
         {
-            foreach (Form x in Application.OpenForms.Cast<Form>().Where(x => x.Modal && x.Visible).ToList())
-                if (!answers.Remove(answers.FirstOrDefault(h => h(x)))) x.DialogResult = DialogResult.Cancel;
+            foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(open => open.Modal && open.Visible).ToList())
+                if (!answers.Remove(answers.FirstOrDefault(answer => answer(dialog)))) dialog.DialogResult = DialogResult.Cancel;
         };
         timer.Start();
-        f.Show();
+        frm.Show();
     }
 
     public void Dispose()
     {
         timer.Dispose();
         outsiders.ForEach(jc => jc.Close());
-        f.Dispose();
+        frm.Dispose();
         if (trust != null) File.Delete(trust);
     }
 
-    static T P<T>(object o, string n, Type t = null) => (T)(t ?? o.GetType()).GetField(n, BF).GetValue(o);
-    T G<T>(string n) => P<T>(f, n);
-    string Text(string n) => G<StatusBarPanel>(n).Text;
-    string Info => G<TextBox>("tbInfo").Text;
-    void C(string n, params object[] a) => typeof(FrmPogaduszki).GetMethod(n, BF).Invoke(f, a);
-    void Menu(string n, TreeNode node) { typeof(FrmPogaduszki).GetField("RightMouseClickedNode", BF).SetValue(f, node); C("contextMenuStrip1_" + n, null, EventArgs.Empty); }
-    void Select(TreeNode n) => C(n is NodeMessage ? "MessagesTV_AfterSelect" : "treeView1_AfterSelect", null, new TreeViewEventArgs(n));
-    void Key(Keys k) => C("MessagesTV_KeyUp", null, new KeyEventArgs(k));
-    static void W(Func<bool> c) => Assert.True(TestUtil.WaitFor(c));
-    void Answer<T>(Action<T> fill, DialogResult r = DialogResult.OK) where T : Form =>
-        answers.Add(x => { if (!(x is T)) return false; fill((T)x); x.DialogResult = r; return true; });
+    static T Field<T>(object owner, string name, Type declaringType = null) => (T)(declaringType ?? owner.GetType()).GetField(name, NonPublicInstance).GetValue(owner);
+    T FormField<T>(string name) => Field<T>(frm, name);
+    string PanelText(string name) => FormField<StatusBarPanel>(name).Text;
+    string Info => FormField<TextBox>("tbInfo").Text;
+    void Call(string handler, params object[] args) => typeof(FrmPogaduszki).GetMethod(handler, NonPublicInstance).Invoke(frm, args);
+    void Menu(string item, TreeNode node) { typeof(FrmPogaduszki).GetField("RightMouseClickedNode", NonPublicInstance).SetValue(frm, node); Call("contextMenuStrip1_" + item, null, EventArgs.Empty); }
+    void Select(TreeNode node) => Call(node is NodeMessage ? "MessagesTV_AfterSelect" : "treeView1_AfterSelect", null, new TreeViewEventArgs(node));
+    void MessagesKey(Keys key) => Call("MessagesTV_KeyUp", null, new KeyEventArgs(key));
+    static void WaitUntil(Func<bool> condition) => Assert.True(TestUtil.WaitFor(condition));
+    void Answer<T>(Action<T> fill, DialogResult result = DialogResult.OK) where T : Form =>
+        answers.Add(dialog => { if (!(dialog is T)) return false; fill((T)dialog); dialog.DialogResult = result; return true; });
 
     NodeServer Account(string user)
     {
-        Answer<FrmServerSelect>(d => { d.Server = "localhost"; d.User = user; d.Resource = "t"; P<TextBox>(d, "PasswordTB").Text = "secret"; });
-        C("OpenServerBtn_Click", null, EventArgs.Empty);
-        var n = G<TreeView>("leftTreeView").Nodes.OfType<NodeServer>().Last();
-        W(() => n.JabberClient.IsAuthenticated);
-        return n;
+        Answer<FrmServerSelect>(dialog => { dialog.Server = "localhost"; dialog.User = user; dialog.Resource = "t"; Field<TextBox>(dialog, "PasswordTB").Text = "secret"; });
+        Call("OpenServerBtn_Click", null, EventArgs.Empty);
+        var account = FormField<TreeView>("leftTreeView").Nodes.OfType<NodeServer>().Last();
+        WaitUntil(() => account.JabberClient.IsAuthenticated);
+        return account;
     }
 
     // A new user: the failed login asks "Create new account?", yes, then the server's form.
     NodeServer NewAccount()
     {
         string user = TestUtil.Unique("s");
-        answers.Add(x => x.Text == "Authentication error" && (x.DialogResult = DialogResult.OK) != 0);
-        Answer<XDataForm>(x => { var i = P<Dictionary<string, Control>>(x, "m_inputs"); i["username"].Text = user; i["password"].Text = "secret"; });
+        answers.Add(dialog => dialog.Text == "Authentication error" && (dialog.DialogResult = DialogResult.OK) != 0);
+        Answer<XDataForm>(dialog => { var inputs = Field<Dictionary<string, Control>>(dialog, "m_inputs"); inputs["username"].Text = user; inputs["password"].Text = "secret"; });
         return Account(user);
     }
 
     NodeRoom OpenRoom()
     {
-        var n = NewAccount();
-        Answer<FrmRoomSelect>(d => { d.Room = TestUtil.Unique("r"); d.Server = "conference.localhost"; d.Nick = "me"; });
-        Menu("Join", n);
-        var r = n.Nodes.OfType<NodeRoom>().Single();
-        W(() => r.Connected);
-        return r;
+        var account = NewAccount();
+        Answer<FrmRoomSelect>(dialog => { dialog.Room = TestUtil.Unique("r"); dialog.Server = "conference.localhost"; dialog.Nick = "me"; });
+        Menu("Join", account);
+        var room = account.Nodes.OfType<NodeRoom>().Single();
+        WaitUntil(() => room.Connected);
+        return room;
     }
 
     JabberClient Outsider(NodeRoom room = null)
     {
         var jc = TestUtil.Client("bob");
-        jc.InvokeControl = f;
+        jc.InvokeControl = frm;
         outsiders.Add(jc);
         jc.Connect();
-        W(() => jc.IsAuthenticated);
+        WaitUntil(() => jc.IsAuthenticated);
         if (room == null) return jc;
-        bob = new ConferenceManager(new System.ComponentModel.Container()) { Stream = jc }.GetRoom(room.Room.JID.Bare + "/bob");
-        bob.Join();
-        W(() => bob.IsParticipating);
+        bobRoom = new ConferenceManager(new System.ComponentModel.Container()) { Stream = jc }.GetRoom(room.Room.JID.Bare + "/bob");
+        bobRoom.Join();
+        WaitUntil(() => bobRoom.IsParticipating);
         return jc;
     }
 
-    static TreeNode Find(TreeNodeCollection c, string text) =>
-        c.Cast<TreeNode>().Select(x => x.Text == text ? x : Find(x.Nodes, text)).FirstOrDefault(x => x != null);
+    static TreeNode Find(TreeNodeCollection nodes, string text) =>
+        nodes.Cast<TreeNode>().Select(node => node.Text == text ? node : Find(node.Nodes, text)).FirstOrDefault(found => found != null);
 
     [Fact]
     public void AddAccountAndTrace()
     {
-        var n = Account("alice");
-        Assert.Equal("ConnectedSSLAvailable", Text("pnlCon") + Text("pnlSSL") + Text("pnlPresence"));
-        Assert.EndsWith("/t", n.Text);
-        Select(n);
-        Assert.Contains("<bind", G<TabPage>("tabPage3").Controls[0].Controls[0].Text);
+        var account = Account("alice");
+        Assert.Equal("ConnectedSSLAvailable", PanelText("pnlCon") + PanelText("pnlSSL") + PanelText("pnlPresence"));
+        Assert.EndsWith("/t", account.Text);
+        Select(account);
+        Assert.Contains("<bind", FormField<TabPage>("tabPage3").Controls[0].Controls[0].Text);
     }
 
     [Fact]
@@ -124,25 +124,25 @@ public class SimpleXmppTests : IDisposable
     [Fact]
     public void EditConnectDisconnectRemove()
     {
-        var n = Account("alice");
-        Menu("ServerDisconnect", n);
-        W(() => n.Text.EndsWith("(disconnected)"));
-        Answer<FrmServerSelect>(d => { Assert.Null(d.Password); d.Resource = "edited"; });
-        Menu("ServerEdit", n);
-        Menu("ServerConnect", n);
-        W(() => n.JabberClient.IsAuthenticated && n.JabberClient.JID.Resource == "edited");
-        Menu("ServerRemove", n);
-        W(() => n.TreeView == null);
+        var account = Account("alice");
+        Menu("ServerDisconnect", account);
+        WaitUntil(() => account.Text.EndsWith("(disconnected)"));
+        Answer<FrmServerSelect>(dialog => { Assert.Null(dialog.Password); dialog.Resource = "edited"; });
+        Menu("ServerEdit", account);
+        Menu("ServerConnect", account);
+        WaitUntil(() => account.JabberClient.IsAuthenticated && account.JabberClient.JID.Resource == "edited");
+        Menu("ServerRemove", account);
+        WaitUntil(() => account.TreeView == null);
     }
 
     [Fact]
     public void RemoveDisconnectedAccount()
     {
-        var n = Account("alice");
-        Menu("ServerDisconnect", n);
-        W(() => n.Text.EndsWith("(disconnected)"));
-        Menu("ServerRemove", n);
-        W(() => n.TreeView == null);
+        var account = Account("alice");
+        Menu("ServerDisconnect", account);
+        WaitUntil(() => account.Text.EndsWith("(disconnected)"));
+        Menu("ServerRemove", account);
+        WaitUntil(() => account.TreeView == null);
     }
 
     [Fact]
@@ -151,172 +151,172 @@ public class SimpleXmppTests : IDisposable
         var aliceAccount = Account("alice");
         var bobAccount = Account("bob");
         string user = null;
-        typeof(FrmPogaduszki).GetField("RightMouseClickedNode", BF).SetValue(f, aliceAccount);
+        typeof(FrmPogaduszki).GetField("RightMouseClickedNode", NonPublicInstance).SetValue(frm, aliceAccount);
         Select(bobAccount);
-        Answer<FrmServerSelect>(d => user = d.User, DialogResult.Cancel);
-        C("treeView1_KeyUp", null, new KeyEventArgs(Keys.F2));
+        Answer<FrmServerSelect>(dialog => user = dialog.User, DialogResult.Cancel);
+        Call("treeView1_KeyUp", null, new KeyEventArgs(Keys.F2));
         Assert.Equal("bob", user);
     }
 
     [Fact]
     public void RoomParticipantsLeaveJoinRemove()
     {
-        var r = OpenRoom();
+        var room = OpenRoom();
         string seen = "";
-        var jc = Outsider(r);
-        jc.OnReadText += (s, t) => seen += t;
-        jc.Write(new Presence(jc.Document) { To = bob.JID.Bare + "/bob", Show = "away", Status = "brb" });
-        W(() => r.Nodes.Count == 1 && r.Nodes[0].Text == "bob [away] [brb]");
-        Select(r.Nodes[0]);
+        var jc = Outsider(room);
+        jc.OnReadText += (sender, text) => seen += text;
+        jc.Write(new Presence(jc.Document) { To = bobRoom.JID.Bare + "/bob", Show = "away", Status = "brb" });
+        WaitUntil(() => room.Nodes.Count == 1 && room.Nodes[0].Text == "bob [away] [brb]");
+        Select(room.Nodes[0]);
         Assert.Contains("Show: away", Info);
-        Answer<FrmLeaving>(d => d.Leaving = "gone");
-        Menu("LeavePart", r);
-        W(() => !r.Connected && r.Nodes.Count == 0 && seen.Contains("<status>gone</status>"));
-        Menu("JoinPart", r);
-        W(() => r.Connected && r.Nodes.Count == 1);
-        Answer<FrmLeaving>(d => { });
-        Menu("RoomRemove", r);
-        W(() => r.TreeView == null);
+        Answer<FrmLeaving>(dialog => dialog.Leaving = "gone");
+        Menu("LeavePart", room);
+        WaitUntil(() => !room.Connected && room.Nodes.Count == 0 && seen.Contains("<status>gone</status>"));
+        Menu("JoinPart", room);
+        WaitUntil(() => room.Connected && room.Nodes.Count == 1);
+        Answer<FrmLeaving>(dialog => { });
+        Menu("RoomRemove", room);
+        WaitUntil(() => room.TreeView == null);
     }
 
     [Fact]
     public void RoomSubject()
     {
-        var r = OpenRoom();
+        var room = OpenRoom();
         string start = null;
-        Answer<FrmRoomSubject>(d => d.Subject = "news");
-        Menu("RoomSubject", r);
-        W(() => r.Room.Subject == "news");
-        Answer<FrmRoomSubject>(d => start = d.Subject, DialogResult.Cancel);
-        Menu("RoomSubject", r);
+        Answer<FrmRoomSubject>(dialog => dialog.Subject = "news");
+        Menu("RoomSubject", room);
+        WaitUntil(() => room.Room.Subject == "news");
+        Answer<FrmRoomSubject>(dialog => start = dialog.Subject, DialogResult.Cancel);
+        Menu("RoomSubject", room);
         Assert.Equal("news", start);
-        Select(r);
+        Select(room);
         Assert.EndsWith("Subject:news", Info);
     }
 
     [Fact]
     public void MessageTree()
     {
-        var r = OpenRoom();
-        var jc = Outsider(r);
-        var mt = G<TreeView>("MessagesTV");
-        TreeNodeCollection A = mt.Nodes, B = new TreeView().Nodes;
+        var room = OpenRoom();
+        var jc = Outsider(room);
+        var messagesTree = FormField<TreeView>("MessagesTV");
+        TreeNodeCollection programTree = messagesTree.Nodes, bobsTree = new TreeView().Nodes;
         NodeMessage last = null;
-        jc.OnMessage += (s, m, h) => { if (m.Body != null) NodeServer.AddNode(m, B, null, ref last); };
-        Select(r);
-        bob.PublicMessage("one", null, "b1");
-        W(() => Find(A, "bob: one") != null);
-        Answer<FrmInputText>(d => d.InputText = "two");
-        Key(Keys.Insert);
-        W(() => Find(B, "me: two") != null);
-        bob.PublicMessage("three");
-        Select(Find(A, "bob: one"));
-        Answer<FrmInputText>(d => d.InputText = "re");
-        Key(Keys.Insert);
-        foreach (var t in new[] { A, B })
-            W(() => Find(t, "me: re")?.Parent?.Text == "bob: one");
-        Select(Find(A, "me: re"));
-        Key(Keys.Delete);
-        Assert.Null(Find(A, "me: re"));
-        Select(Find(A, "bob: one"));
-        Key(Keys.Space);
-        Assert.True(mt.SelectedNode == Find(A, "me: two") && ((NodeMessage)mt.SelectedNode).Read);
+        jc.OnMessage += (sender, msg, handled) => { if (msg.Body != null) NodeServer.AddNode(msg, bobsTree, null, ref last); };
+        Select(room);
+        bobRoom.PublicMessage("one", null, "b1");
+        WaitUntil(() => Find(programTree, "bob: one") != null);
+        Answer<FrmInputText>(dialog => dialog.InputText = "two");
+        MessagesKey(Keys.Insert);
+        WaitUntil(() => Find(bobsTree, "me: two") != null);
+        bobRoom.PublicMessage("three");
+        Select(Find(programTree, "bob: one"));
+        Answer<FrmInputText>(dialog => dialog.InputText = "re");
+        MessagesKey(Keys.Insert);
+        foreach (var tree in new[] { programTree, bobsTree })
+            WaitUntil(() => Find(tree, "me: re")?.Parent?.Text == "bob: one");
+        Select(Find(programTree, "me: re"));
+        MessagesKey(Keys.Delete);
+        Assert.Null(Find(programTree, "me: re"));
+        Select(Find(programTree, "bob: one"));
+        MessagesKey(Keys.Space);
+        Assert.True(messagesTree.SelectedNode == Find(programTree, "me: two") && ((NodeMessage)messagesTree.SelectedNode).Read);
     }
 
     [Fact]
     public void VCardPicture()
     {
-        var n = NewAccount();
-        var pb = G<PictureBox>("pictureBox1");
-        var fd = G<OpenFileDialog>("openFileDialog1");
+        var account = NewAccount();
+        var picture = FormField<PictureBox>("pictureBox1");
+        var fileDialog = FormField<OpenFileDialog>("openFileDialog1");
         string png = Path.GetTempFileName() + ".png";
         new Bitmap(8, 6).Save(png);
-        answers.Add(x => { P<ComboBox>(fd, "fileNameComboBox", typeof(FileDialog)).Text = png; P<Button>(fd, "openSaveButton", typeof(FileDialog)).PerformClick(); return true; });
-        C("pictureBox1_DoubleClick", pb, EventArgs.Empty);
-        Menu("SetVCard", n);
-        pb.Image = null;
-        Menu("GetVCard", n);
-        W(() => pb.Image?.Size == new Size(8, 6));
+        answers.Add(dialog => { Field<ComboBox>(fileDialog, "fileNameComboBox", typeof(FileDialog)).Text = png; Field<Button>(fileDialog, "openSaveButton", typeof(FileDialog)).PerformClick(); return true; });
+        Call("pictureBox1_DoubleClick", picture, EventArgs.Empty);
+        Menu("SetVCard", account);
+        picture.Image = null;
+        Menu("GetVCard", account);
+        WaitUntil(() => picture.Image?.Size == new Size(8, 6));
     }
 
     [Fact]
     public void PriorityPanel()
     {
-        var n = Account("alice");
-        int start = n.Priority, dialog = 0;
+        var account = Account("alice");
+        int start = account.Priority, dialogPriority = 0;
         string presence = null;
-        n.JabberClient.OnReadText += (s, t) => { if (t.StartsWith("<presence")) presence = t; };
-        Select(n);
-        foreach (var b in new[] { MouseButtons.Left, MouseButtons.Left, MouseButtons.Right })
-            C("sb_PanelClick", null, new StatusBarPanelClickEventArgs(G<StatusBarPanel>("pnlPriority"), b, 1, 0, 0));
-        Assert.Equal("Priority: " + (start + 1), Text("pnlPriority"));
+        account.JabberClient.OnReadText += (sender, text) => { if (text.StartsWith("<presence")) presence = text; };
+        Select(account);
+        foreach (var button in new[] { MouseButtons.Left, MouseButtons.Left, MouseButtons.Right })
+            Call("sb_PanelClick", null, new StatusBarPanelClickEventArgs(FormField<StatusBarPanel>("pnlPriority"), button, 1, 0, 0));
+        Assert.Equal("Priority: " + (start + 1), PanelText("pnlPriority"));
         // sent at once: the server sends the account's own presence back with the new priority
-        W(() => presence != null && presence.Contains("<priority>" + (start + 1) + "</priority>"));
-        Answer<FrmServerSelect>(d => dialog = d.Priority, DialogResult.Cancel);
-        C("OpenServerBtn_Click", null, EventArgs.Empty);
-        Assert.Equal(start + 1, dialog);
+        WaitUntil(() => presence != null && presence.Contains("<priority>" + (start + 1) + "</priority>"));
+        Answer<FrmServerSelect>(dialog => dialogPriority = dialog.Priority, DialogResult.Cancel);
+        Call("OpenServerBtn_Click", null, EventArgs.Empty);
+        Assert.Equal(start + 1, dialogPriority);
     }
 
     [Fact]
     public void LocationKeptAcrossRestart()
     {
-        var mc = G<MapControl>("mcLocation");
-        var tb = G<TrackBar>("tbLocationScale");
-        tb.Value = tb.Value == 3 ? 4 : 3;
-        foreach (string m in new[] { "OnMouseDown", "OnMouseMove", "OnMouseUp" })
-            typeof(MapControl).GetMethod(m, BF).Invoke(mc, new object[] { new MouseEventArgs(MouseButtons.Left, 1, m[7], 0, 0) });
+        var map = FormField<MapControl>("mcLocation");
+        var scaleBar = FormField<TrackBar>("tbLocationScale");
+        scaleBar.Value = scaleBar.Value == 3 ? 4 : 3;
+        foreach (string mouseHandler in new[] { "OnMouseDown", "OnMouseMove", "OnMouseUp" })
+            typeof(MapControl).GetMethod(mouseHandler, NonPublicInstance).Invoke(map, new object[] { new MouseEventArgs(MouseButtons.Left, 1, mouseHandler[7], 0, 0) });
         Settings.Default.Reload();
         using (var again = new FrmPogaduszki())
         {
             again.Show();
-            var mc2 = P<MapControl>(again, "mcLocation");
-            Assert.Equal(new[] { mc.Latitude, mc.Longitude, mc.LonScale }, new[] { mc2.Latitude, mc2.Longitude, mc2.LonScale });
+            var mapAgain = Field<MapControl>(again, "mcLocation");
+            Assert.Equal(new[] { map.Latitude, map.Longitude, map.LonScale }, new[] { mapAgain.Latitude, mapAgain.Longitude, mapAgain.LonScale });
         }
     }
 
     [Fact]
     public void QueriesAnswered()
     {
-        var n = Account("alice");
-        var d = Outsider().Document;
+        var account = Account("alice");
+        var doc = Outsider().Document;
         foreach (string ns in new[] { "jabber:iq:version", "jabber:iq:time", "jabber:iq:last" })
         {
-            IQ iq = new IQ(d) { Type = IQType.get, To = n.JabberClient.JID }, res = null;
-            iq.AppendChild(d.CreateElement("query", ns));
-            outsiders[0].Tracker.BeginIQ(iq, (s, x, o) => res = x, null);
-            W(() => res?.Type == IQType.result && res.Query.NamespaceURI == ns);
+            IQ iq = new IQ(doc) { Type = IQType.get, To = account.JabberClient.JID }, res = null;
+            iq.AppendChild(doc.CreateElement("query", ns));
+            outsiders[0].Tracker.BeginIQ(iq, (sender, answer, state) => res = answer, null);
+            WaitUntil(() => res?.Type == IQType.result && res.Query.NamespaceURI == ns);
         }
     }
 
     [Fact]
     public void FormMessageAnswered()
     {
-        var n = Account("alice");
+        var account = Account("alice");
         var jc = Outsider();
-        Data got = null, x = new Data(jc.Document) { Type = "form" };
-        jc.OnMessage += (s, m, h) => got = got ?? m["x", "jabber:x:data"] as Data;
-        x.AddField("color");
-        var msg = new Message(jc.Document) { To = n.JabberClient.JID };
-        msg.AppendChild(x);
-        Answer<XDataForm>(d => P<Dictionary<string, Control>>(d, "m_inputs")["color"].Text = "green");
+        Data got = null, form = new Data(jc.Document) { Type = "form" };
+        jc.OnMessage += (sender, answer, handled) => got = got ?? answer["x", "jabber:x:data"] as Data;
+        form.AddField("color");
+        var msg = new Message(jc.Document) { To = account.JabberClient.JID };
+        msg.AppendChild(form);
+        Answer<XDataForm>(dialog => Field<Dictionary<string, Control>>(dialog, "m_inputs")["color"].Text = "green");
         jc.Write(msg);
-        W(() => got != null);
+        WaitUntil(() => got != null);
         Assert.Equal("submit green", got.Type + " " + got.GetFields()[0].Val);
     }
 
     [Fact]
     public void AddNodeAndRecurFind()
     {
-        var tv = new TreeView().Nodes;
+        var tree = new TreeView().Nodes;
         NodeMessage last = null;
-        foreach (string s in "a1 a2 b3 b4 c5:3;d c6 a7:1 d8:zz".Split(' '))
+        foreach (string sent in "a1 a2 b3 b4 c5:3;d c6 a7:1 d8:zz".Split(' '))
         {
-            string[] t = s.Substring(1).Split(':');
-            NodeServer.AddNode(new Message(new XmlDocument()) { From = "r@c/" + s[0], ID = t[0], Thread = t.Length > 1 ? t[1] : null }, tv, null, ref last);
+            string[] idAndThread = sent.Substring(1).Split(':');
+            NodeServer.AddNode(new Message(new XmlDocument()) { From = "r@c/" + sent[0], ID = idAndThread[0], Thread = idAndThread.Length > 1 ? idAndThread[1] : null }, tree, null, ref last);
         }
         Func<TreeNodeCollection, string> dump = null;
-        dump = c => string.Join(" ", c.Cast<NodeMessage>().Select(x => x.Thread + (x.Nodes.Count > 0 ? "(" + dump(x.Nodes) + ")" : "")));
+        dump = nodes => string.Join(" ", nodes.Cast<NodeMessage>().Select(node => node.Thread + (node.Nodes.Count > 0 ? "(" + dump(node.Nodes) + ")" : "")));
         // a thread found at any depth wins; else the same sender: a sibling, another: a reply
-        Assert.Equal("1(7(8)) 2(3(5 6) 4)", dump(tv));
+        Assert.Equal("1(7(8)) 2(3(5 6) 4)", dump(tree));
     }
 }
