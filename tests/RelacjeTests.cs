@@ -270,4 +270,16 @@ public class RelacjeTests : IDisposable
         Assert.Contains("<bind", log.Text);
         Assert.Contains("alice@localhost", log.Text);
     }
+
+    [Fact]
+    public void BrowserLoadsItsStartAddressAndNoOtherSite()
+    {
+        Start();
+        MethodInfo navigating = typeof(MainFrm).GetMethod("webBrowser1_Navigating", NonPublicInstance);
+        var start = new WebBrowserNavigatingEventArgs(new Uri("http://sport.onet.pl"), null);
+        var other = new WebBrowserNavigatingEventArgs(new Uri("http://example.com/"), null);
+        navigating.Invoke(frm, new object[] { null, start });
+        navigating.Invoke(frm, new object[] { null, other });
+        Assert.Equal(new[] { false, true }, new[] { start.Cancel, other.Cancel });
+    }
 }

@@ -24,11 +24,12 @@ namespace RelacjeSportoweOnetSpying
 {
     public class MainFrm : Form
 	{
-        RegistryKey applicationRegistryKey = Registry.CurrentUser.CreateSubKey("Software").CreateSubKey("Systemy").CreateSubKey("Temperature").CreateSubKey("Application").CreateSubKey("Relacje");
+        RegistryKey applicationRegistryKey = Registry.CurrentUser.CreateSubKey(@"Software\Systemy\Temperature\Application\Relacje");
         const string LF = "\r\n";
         bool m_err = false;
         bool m_connected = false;
         string navigatingTo;
+        string announced;
         Dictionary<string, MessageInfo> komunikaty = new Dictionary<string, MessageInfo>();
         #region private functions
         void ToLog(string info)
@@ -226,9 +227,11 @@ namespace RelacjeSportoweOnetSpying
             jabber.protocol.x.Data xdata = msg["x", "jabber:x:data"] as jabber.protocol.x.Data;
             if (xdata != null)
             {
-                XDataForm f = new XDataForm(msg);
-                f.ShowDialog(this);
-                jabberClient1.Write(f.GetResponse());
+                using (XDataForm f = new XDataForm(msg))
+                {
+                    f.ShowDialog(this);
+                    jabberClient1.Write(f.GetResponse());
+                }
             }
             else
             {
@@ -257,11 +260,13 @@ namespace RelacjeSportoweOnetSpying
             if (r.Form == null)
                 return true;
 
-            XDataForm form = new XDataForm(r.Form);
-            if (form.ShowDialog() != DialogResult.OK)
-                return false;
+            using (XDataForm form = new XDataForm(r.Form))
+            {
+                if (form.ShowDialog() != DialogResult.OK)
+                    return false;
 
-            form.FillInResponse(r.Form);
+                form.FillInResponse(r.Form);
+            }
 
             return true;
         }
@@ -539,8 +544,9 @@ namespace RelacjeSportoweOnetSpying
         void AddLoad(bool onlyLoad)
         {
             var doc = webBrowser1.Document;
-            if (!onlyLoad)
+            if (!onlyLoad && m_connected && announced != navigatingTo)
             {
+                announced = navigatingTo;
                 if (m_connected)
                     jabberClient1.Presence(PresenceType.available, doc.Title, "visible", -1);
                 foreach (TabPage tp in ChatTC.TabPages)
@@ -601,7 +607,7 @@ namespace RelacjeSportoweOnetSpying
                         foreach (TabPage tp in ChatTC.TabPages)
                         {
                             ChatControl cc = tp.Controls[0] as ChatControl;
-                            Room r = Join(cc.JID, cc.Nick);
+                            Room r = muc.GetRoom(new JID(cc.JID));
 
                             string key = webBrowser1.Url.AbsoluteUri + cc.JID + el.GetAttribute("rel");
 
@@ -691,7 +697,7 @@ namespace RelacjeSportoweOnetSpying
 
         private void webBrowser1_Navigating(object sender, WebBrowserNavigatingEventArgs e)
         {
-            if (e.Url.AbsoluteUri.StartsWith("http://eurosport.onet.pl/"))
+            if (e.Url.AbsoluteUri.StartsWith("http://eurosport.onet.pl/") || e.Url.AbsoluteUri.StartsWith("http://sport.onet.pl/"))
             {
                 timer1.Enabled = false;
                 navigatingTo = e.Url.AbsoluteUri;
@@ -707,6 +713,7 @@ namespace RelacjeSportoweOnetSpying
 		{
 			if( disposing )
 			{
+                applicationRegistryKey.Close();
 				if(components != null)
 				{
                     components.Dispose();
