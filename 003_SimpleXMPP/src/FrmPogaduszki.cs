@@ -62,6 +62,7 @@ namespace SimpleXMPP
 
         private void treeView1_AfterSelect(object sender, TreeViewEventArgs e) {
             LeftTreeSelectedNode = e.Node;
+            LeftTreeSelectedServer = null;
             if (LeftTreeSelectedNode is NodeParticipant) {
                 /* Participant */
                 RoomParticipant roomParticipant = ((NodeParticipant)LeftTreeSelectedNode).Participant;
@@ -216,8 +217,12 @@ namespace SimpleXMPP
         }
 
         private void pictureBox1_DoubleClick(object sender, EventArgs e) {
-            if (openFileDialog1.ShowDialog(this) == DialogResult.OK)
+            if (openFileDialog1.ShowDialog(this) == DialogResult.OK) {
+                Image previous = pictureBox1.Image;
                 pictureBox1.Image = Image.FromFile(openFileDialog1.FileName);
+                if (previous != null)
+                    previous.Dispose();
+            }
         }
 
         private void MessagesTV_AfterSelect(object sender, TreeViewEventArgs e) {
@@ -311,9 +316,10 @@ namespace SimpleXMPP
         }
 
         void DoXDataFormWrite(jabber.protocol.client.Message msg, JabberClient jc) {
-            XDataForm f = new XDataForm(msg);
-            f.ShowDialog(this);
-            jc.Write(f.GetResponse());
+            using (XDataForm f = new XDataForm(msg)) {
+                f.ShowDialog(this);
+                jc.Write(f.GetResponse());
+            }
         }
 
         private void contextMenuStrip1_ServerEdit(object sender, EventArgs e) {

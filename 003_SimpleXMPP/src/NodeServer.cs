@@ -113,7 +113,7 @@ namespace SimpleXMPP
                 return;
 
             VCard.VPhoto photo = query.Photo;
-            if (photo == null)
+            if (photo == null || photo["BINVAL"] == null)
                 _DoGetVCard(new Bitmap(1, 1));
             else
             {
@@ -501,11 +501,13 @@ namespace SimpleXMPP
             if (r.Form == null)
                 return true;
 
-            XDataForm xd = new XDataForm(r.Form);
-            if (xd.ShowDialog() != DialogResult.OK)
-                return false;
+            using (XDataForm xd = new XDataForm(r.Form))
+            {
+                if (xd.ShowDialog() != DialogResult.OK)
+                    return false;
 
-            xd.FillInResponse(r.Form);
+                xd.FillInResponse(r.Form);
+            }
 
             return true;
         }
