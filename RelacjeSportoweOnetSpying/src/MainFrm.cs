@@ -629,20 +629,17 @@ namespace RelacjeSportoweOnetSpying
                                     try
                                     {
                                         jabber.protocol.client.Message m;
-                                        MessageInfo mi_;
                                         if (mi != null)
                                         {
                                             m = r.PublicMessage(content, null, null, null, mi.LastMsgId);
-                                            mi_ = mi;
                                         }
                                         else
                                         {
                                             m = r.PublicMessage(content, null, null, null, null);
                                             komunikaty[key] = mi = new MessageInfo();
-                                            mi_ = mi;
                                         }
-                                        mi_.LastMsgId = m.ID;
-                                        mi_.LastContent = content;
+                                        mi.LastMsgId = m.ID;
+                                        mi.LastContent = content;
                                     }
                                     catch (Exception ex)
                                     {

@@ -103,7 +103,7 @@ namespace SimpleXMPP
         }
 
         private void contextMenuStrip1_LeavePart(object sender, EventArgs e) {
-            CloseRoomWithOtWithoutLeaving((NodeRoom)RightMouseClickedNode, false);
+            CloseRoomWithOrWithoutRemoving((NodeRoom)RightMouseClickedNode, false);
         }
 
         private void contextMenuStrip1_JoinPart(object sender, EventArgs e) {
@@ -111,7 +111,7 @@ namespace SimpleXMPP
         }
 
         private void contextMenuStrip1_RoomRemove(object sender, EventArgs e) {
-            CloseRoomWithOtWithoutLeaving((NodeRoom)RightMouseClickedNode, true);
+            CloseRoomWithOrWithoutRemoving((NodeRoom)RightMouseClickedNode, true);
         }
 
         private void contextMenuStrip1_RoomSubject(object sender, EventArgs e) {
@@ -123,7 +123,7 @@ namespace SimpleXMPP
             }
         }
 
-        private void CloseRoomWithOtWithoutLeaving(NodeRoom roomToClose, bool remove) {
+        private void CloseRoomWithOrWithoutRemoving(NodeRoom roomToClose, bool remove) {
             using (FrmLeaving queryForm = new FrmLeaving()) {
                 if (queryForm.ShowDialog(this, null) == DialogResult.OK) {
                     if (!_roomsForCloseWithOrWithoutRemoving.ContainsKey(roomToClose))
@@ -439,10 +439,10 @@ namespace SimpleXMPP
                         AddMessage(null, node.Room, null);
                         break;
                     case Keys.Pause:
-                        CloseRoomWithOtWithoutLeaving(node, false);
+                        CloseRoomWithOrWithoutRemoving(node, false);
                         break;
                     case Keys.Delete:
-                        CloseRoomWithOtWithoutLeaving(node, true);
+                        CloseRoomWithOrWithoutRemoving(node, true);
                         break;
                 }
             }

@@ -17,7 +17,7 @@ namespace SimpleXMPP
         /// The text is not refreshed automatically, so call this after the participant's presence
         /// changes.
         /// </summary>
-        public void UpdateNoteText()
+        public void UpdateNodeText()
         {
             this.Text = NodeParticipant.NodeText(Participant);
         }

@@ -356,7 +356,7 @@ namespace SimpleXMPP
             if (nodeParent != null)
                 foreach (TreeNode node in nodeParent.Nodes)
                     if (node is NodeParticipant && ((NodeParticipant)node).Participant.Nick == participant.Nick)
-                        ((NodeParticipant)node).UpdateNoteText();
+                        ((NodeParticipant)node).UpdateNodeText();
         }
 
         void muc_OnParticipantLeave(jabber.connection.Room room,
@@ -454,20 +454,20 @@ namespace SimpleXMPP
         /// One from the same sender becomes a sibling of lastMsg, placed under its parent or at the
         /// root. lastMsg always ends as the new node.
         /// </summary>
-        internal static void AddNode(jabber.protocol.client.Message msg, TreeNodeCollection _MessagesTV, NodeServer _this, ref NodeMessage lastMsg)
+        internal static void AddNode(jabber.protocol.client.Message msg, TreeNodeCollection messagesTV, NodeServer server, ref NodeMessage lastMsg)
         {
-            string _thread = null, _date;
-            // A message without a thread leaves _thread null and skips the tree search.
-            Helper.ParseThread(msg.Thread, out _thread, out _date);
+            string thread = null, date;
+            // A message without a thread leaves thread null and skips the tree search.
+            Helper.ParseThread(msg.Thread, out thread, out date);
             TreeNode parentMsg = null;
-            if (_thread != null) parentMsg = RecurFind(_MessagesTV, _thread);
-            var nodeMessage = new NodeMessage(msg, _this);
+            if (thread != null) parentMsg = RecurFind(messagesTV, thread);
+            var nodeMessage = new NodeMessage(msg, server);
 
             if (parentMsg == null)
             {
 
 
-                if (lastMsg == null) _MessagesTV.Add(nodeMessage);
+                if (lastMsg == null) messagesTV.Add(nodeMessage);
                 else
                 {
                     if (msg.From != lastMsg._msg.From) lastMsg.Nodes.Add(nodeMessage);
@@ -475,7 +475,7 @@ namespace SimpleXMPP
                     {
                         if (lastMsg.Parent is NodeMessage) lastMsg = ((NodeMessage)lastMsg.Parent);
                         else lastMsg = null;
-                        if (lastMsg == null) _MessagesTV.Add(nodeMessage);
+                        if (lastMsg == null) messagesTV.Add(nodeMessage);
                         else lastMsg.Nodes.Add(nodeMessage);
                     }
                 }
