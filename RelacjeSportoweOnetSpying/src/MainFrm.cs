@@ -547,8 +547,7 @@ namespace RelacjeSportoweOnetSpying
             if (!onlyLoad && m_connected && announced != navigatingTo)
             {
                 announced = navigatingTo;
-                if (m_connected)
-                    jabberClient1.Presence(PresenceType.available, doc.Title, "visible", -1);
+                jabberClient1.Presence(PresenceType.available, doc.Title, "visible", -1);
                 foreach (TabPage tp in ChatTC.TabPages)
                 {
                     ChatControl cc = tp.Controls[0] as ChatControl;
