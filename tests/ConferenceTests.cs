@@ -58,6 +58,22 @@ public class ConferenceTests
     }
 
     [Fact]
+    public void RoomIsJoinedAgainAfterTheStreamReconnects()
+    {
+        Member alice = new Member("alice", TestUtil.Unique("room"));
+        bool left = false, joined = false;
+        alice.Muc.OnLeave += (r, p) => left = true;
+        alice.Muc.OnJoin += r => joined = true;
+        alice.Client.Close();
+        Assert.True(TestUtil.WaitFor(() => left && !alice.Room.IsParticipating));
+        alice.Client.Connect();
+        Assert.True(TestUtil.WaitFor(() => alice.Client.IsAuthenticated));
+        alice.Room.Join();
+        Assert.True(TestUtil.WaitFor(() => joined && alice.Room.IsParticipating));
+        alice.Client.Close();
+    }
+
+    [Fact]
     public void SubscriptionIsApprovedWhenWeAskedForTheirs()
     {
         JabberClient alice = TestUtil.Client("alice"), bob = TestUtil.Client("bob");

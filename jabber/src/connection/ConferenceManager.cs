@@ -68,13 +68,7 @@ namespace jabber.connection
             {
                 if (pres.Type == PresenceType.unavailable)
                 {
-                    room.IsParticipating = false;
-                    if (OnLeave != null)
-                        OnLeave(room, pres);
-                    foreach (RoomParticipant part in room.Participants.Values)
-                        if (OnParticipantLeave != null)
-                            OnParticipantLeave(room, part);
-                    room.Participants.Clear();
+                    Left(room, pres);
                     return;
                 }
                 if (HasStatus(x, "201"))
@@ -112,6 +106,27 @@ namespace jabber.connection
             RoomParticipantEvent ev = known ? OnParticipantPresenceChange : OnParticipantJoin;
             if (ev != null)
                 ev(room, rp);
+        }
+
+        /// <summary>
+        /// The room is left: by its own unavailable presence, or with no presence when the stream ends.
+        /// </summary>
+        void Left(Room room, Presence pres)
+        {
+            room.IsParticipating = false;
+            if (OnLeave != null)
+                OnLeave(room, pres);
+            foreach (RoomParticipant part in room.Participants.Values)
+                if (OnParticipantLeave != null)
+                    OnParticipantLeave(room, part);
+            room.Participants.Clear();
+        }
+
+        protected override void Disconnected(object sender)
+        {
+            foreach (Room room in new List<Room>(rooms.Values))
+                if (room.IsParticipating)
+                    Left(room, null);
         }
 
         static bool HasStatus(XmlElement x, string code)

@@ -27,12 +27,16 @@ namespace jabber.connection
                 {
                     stream.OnProtocol -= Received;
                     stream.OnAuthenticate -= Authenticated;
+                    stream.OnDisconnect -= Disconnected;
+                    stream.OnError -= Failed;
                 }
                 stream = value;
                 if (stream != null)
                 {
                     stream.OnProtocol += Received;
                     stream.OnAuthenticate += Authenticated;
+                    stream.OnDisconnect += Disconnected;
+                    stream.OnError += Failed;
                 }
             }
         }
@@ -43,6 +47,18 @@ namespace jabber.connection
 
         protected virtual void Authenticated(object sender)
         {
+        }
+
+        /// <summary>
+        /// The stream has ended, cleanly or by an error.
+        /// </summary>
+        protected virtual void Disconnected(object sender)
+        {
+        }
+
+        void Failed(object sender, System.Exception ex)
+        {
+            Disconnected(sender);
         }
     }
 
