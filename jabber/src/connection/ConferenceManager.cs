@@ -124,7 +124,7 @@ namespace jabber.connection
 
         protected override void Disconnected(object sender)
         {
-            foreach (Room room in new List<Room>(rooms.Values))
+            foreach (Room room in rooms.Values)
                 if (room.IsParticipating)
                     Left(room, null);
         }
